@@ -136,12 +136,12 @@ namespace offlineChallenges
 
         /// <summary>
         /// Treats delta as the server's gain and keeps local unsynced gains on top. Example:
-        /// Progress 7, LastSynced 5, delta 3 gives Progress 5 and LastSynced 5, so the local gain
+        /// Progress 7, LastSynced 5, delta 3 gives Progress 5 and LastSynced 3, so the local gain
         /// of 2 is still pending.
         /// </summary>
         public void ApplyDelta(int delta)
         {
-            Load(delta + Progress - LastSyncedProgress, LastCheckedProgress, delta + Progress - LastSyncedProgress);
+            Load(delta + Progress - LastSyncedProgress, LastCheckedProgress, delta);
         }
 
         public override string ToString()
