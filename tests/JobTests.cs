@@ -31,7 +31,7 @@ namespace offlineChallenges.Tests
             Assert.Equal(1, completions);
 
             game.Active = false;
-            new CampaignGameFinishedEvent(true, "scenario").Fire();
+            Win(1);
             Assert.Equal(0, game[1].TurnProgress);
             new CampaignGameFinishedEvent(true, "scenario").FireWithoutCheck();
             Assert.Equal(1, game[1].TurnProgress);
@@ -81,7 +81,7 @@ namespace offlineChallenges.Tests
         {
             DWDPlayerPrefs.SetString("first.ChallengeProgress", "{\"challenges\":[{\"ChallengeID\":1,\"Progress\":1}]}");
             var game = Start();
-            new CampaignGameFinishedEvent(true, "scenario").Fire();
+            Win(1);
             new SaveProgressEvent().Fire();
 
             game.SwitchAccount(new AccountID("first"));
