@@ -103,6 +103,8 @@ namespace offlineChallenges.Tests
             game.Level = 2;
 
             game.TryToSyncProgressWithServer();
+            Win(1);
+            new SaveProgressEvent().Fire();
             game.SyncSucceeded();
 
             Assert.Equal(2, game.Sent[0].Level);
@@ -111,9 +113,7 @@ namespace offlineChallenges.Tests
             Assert.Equal(new List<int> { 1 }, game.Achievements);
 
             game.LoadFromDictionary(null);
-            Win(1);
-            new SaveProgressEvent().Fire();
-            game.LoadFromDictionary(new SyncChallenges(new Dictionary<int, int> { { 1, 5 } }, 2));
+            game.LoadFromDictionary(new SyncChallenges(new Dictionary<int, int> { { 9, 1 }, { 1, 5 } }, 2));
             Assert.Equal(6, game[1].Progress);
             game.ServerLevel = 2;
             game.TryToSyncProgressWithServer();

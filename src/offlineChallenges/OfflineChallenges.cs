@@ -238,8 +238,12 @@ namespace offlineChallenges
 
             foreach(var challenge in dictionary.progress)
             {
-                // An ID the server sends that is not defined locally throws KeyNotFoundException.
-                var challengeDef = ChallengesByID[challenge.key];
+                // An ID the server sends that is not defined locally is skipped.
+                ChallengeDefinition challengeDef;
+                if (!ChallengesByID.TryGetValue(challenge.key, out challengeDef))
+                {
+                    continue;
+                }
                 var incomingProgress = challenge.value;
                 challengeDef.ApplyDelta(incomingProgress);      
             }         
@@ -281,14 +285,18 @@ namespace offlineChallenges
         protected abstract IEnumerator SendSyncChallengesToServer(Dictionary<int, int> challengeDeltas, int level);
 
         /// <summary>
-        /// Marks current Progress as synced, so gains made while the request was pending are
-        /// treated as sent too.
+        /// Marks the gains that the last sync sent as synced; gains made while the request was
+        /// pending stay unsynced and go with the next sync.
         /// </summary>
         public void SyncSucceeded()
         {
             foreach(var challenge in Challenges)
             {
-                challenge.MarkProgressAsSynced();
+                int sent;
+                if (challengeDeltas.TryGetValue(challenge.ChallengeID, out sent))
+                {
+                    challenge.Load(challenge.Progress, challenge.LastCheckedProgress, challenge.LastSyncedProgress + sent);
+                }
             }
             SaveProgress();
         }
