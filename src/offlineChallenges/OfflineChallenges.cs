@@ -116,6 +116,10 @@ namespace offlineChallenges
             else if(DWDPlayerPrefs.GetString(LastAccountKey, "") != account.ToString())
             {
                 ResetChallenges();
+                // Another account's match state is its own: it is loaded below, and a match
+                // runs complex events again once it is started or switched to.
+                complexEvents.Clear();
+                currentMatch = null;
             }
             DWDPlayerPrefs.SetString(LastAccountKey, account.ToString());
             LoadProgress();
