@@ -135,13 +135,13 @@ namespace offlineChallenges
         }
 
         /// <summary>
-        /// Treats delta as the server's gain and keeps local unsynced gains on top. Example:
-        /// Progress 7, LastSynced 5, delta 3 gives Progress 5 and LastSynced 3, so the local gain
-        /// of 2 is still pending.
+        /// Takes serverProgress as the synced progress and keeps local unsynced gains on top.
+        /// Example: Progress 7, LastSynced 5, serverProgress 3 gives Progress 5 and LastSynced 3,
+        /// so the local gain of 2 is still pending.
         /// </summary>
-        public void ApplyDelta(int delta)
+        public void ApplyDelta(int serverProgress)
         {
-            Load(delta + Progress - LastSyncedProgress, LastCheckedProgress, delta);
+            Load(serverProgress + Progress - LastSyncedProgress, LastCheckedProgress, serverProgress);
         }
 
         public override string ToString()
