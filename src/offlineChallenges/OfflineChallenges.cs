@@ -175,8 +175,7 @@ namespace offlineChallenges
             {
                 try
                 {
-                    var model = JsonUtility.FromJson<ChallengesModel>(challengeStringSaved);
-                    challengesModel = model;
+                    challengesModel = JsonUtility.FromJson<ChallengesModel>(challengeStringSaved);
 
                     // Challenges with no saved entry keep their fresh model and are added to the
                     // saved list so they are written next time.
@@ -194,8 +193,7 @@ namespace offlineChallenges
 
                     foreach(var challengeWithoutModel in unassigned)
                     {
-                        var challenge = challengeWithoutModel.Value;
-                        challengesModel.Add(challenge.GetModel());
+                        challengesModel.Add(challengeWithoutModel.Value.GetModel());
                     }
                 }
                 catch (Exception e)
@@ -248,8 +246,7 @@ namespace offlineChallenges
                 {
                     continue;
                 }
-                var incomingProgress = challenge.value;
-                challengeDef.ApplyDelta(incomingProgress);      
+                challengeDef.ApplyDelta(challenge.value);      
             }         
         }
 
